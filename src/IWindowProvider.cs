@@ -1,0 +1,13 @@
+using System.Windows;
+
+namespace Brimerel.Agent.Shell
+{
+    interface IWindowProvider
+    {
+        Window GetMainWindow();
+
+        Window GetActivityWindow();
+
+        void SetupActivityWindow(ActivityWindowViewModel activityWindowViewModel);
+    }
+}
