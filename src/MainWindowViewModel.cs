@@ -116,6 +116,8 @@ namespace Brimerel.Agent.Shell
         public void SetBrowserService(IBrowserService browserService)
         {
             _browserService = browserService;
+            // The host's client info is posted to the agent service whenever the page has loaded.
+            _browserService.SetLoadedActions(_ipcManager.SendClientInfo);
             _dialogServiceProxy = new DialogServiceProxy(_browserService);
 
             _dialogServiceProxy.GetSelectedFilePaths += (s, e) =>
@@ -241,8 +243,7 @@ namespace Brimerel.Agent.Shell
             SafeInvoke(() =>
             {
                 _windowProvider.GetMainWindow().Visibility = Visibility.Hidden;
-                // Closing the activity window rather than hiding it means it cannot be shown again
-                // unless SetBrowserService builds a new one.
+                // Closing the activity window only hides it, so it can be shown again.
                 _windowProvider.GetActivityWindow().Close();
             });
         }
@@ -277,7 +278,7 @@ namespace Brimerel.Agent.Shell
             {
                 try
                 {
-                    _logService.LogNotify("Tray", "RestartAgentServiceCommandExecute Delegate called", ProgressNotifyColor.Blue);
+                    _logService.LogNotify("Tray", "RestartAgentServiceCommandExecute Delegate called", ProgressNotifyColor.Blue, null);
                     _startAgentService.Start();
                 }
                 catch (Exception e)

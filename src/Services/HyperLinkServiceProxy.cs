@@ -46,9 +46,9 @@ namespace Brimerel.Agent.Shell.Services
             {
                 string hyperLinkError = Resources.ErrorStrings.WebLinkLaunchError;
 
-                // Trailing line breaks are stripped so the logged entry stays on one line. A null
-                // link would throw here inside the catch.
-                webLink = webLink.TrimEnd('\r', '\n');
+                // Trailing line breaks are stripped so the logged entry stays on one line; a null
+                // link is logged as empty.
+                webLink = webLink?.TrimEnd('\r', '\n');
 
                 // WebLinkLaunchError takes product, link and an empty third placeholder.
                 string errMsg = string.Format(hyperLinkError, productName, webLink, string.Empty);
