@@ -113,6 +113,8 @@ namespace Brimerel.Agent.Shell
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
+            base.OnClosed(e);
+
             if (MainView.TaskBarIcon == null)
             {
                 return;

@@ -59,6 +59,7 @@ namespace Brimerel.Agent.Shell.Services
             if (process != null)
             {
                 WindowsApi.SetForegroundWindow(process.MainWindowHandle.ToInt32());
+                process.Dispose();
             }
         }
     }

@@ -14,9 +14,11 @@ namespace Brimerel.Agent.Shell.Utils
         /// </summary>
         public string GetAlmanacRootPath()
         {
-            var localMachineSubKey = Registry.LocalMachine.OpenSubKey(AlmanacRootSection);
-            var customPath = localMachineSubKey?.GetValue("ApplicationPath")?.ToString().Trim('"');
-            return customPath == null ? null: Path.GetDirectoryName(customPath);
+            using (var localMachineSubKey = Registry.LocalMachine.OpenSubKey(AlmanacRootSection))
+            {
+                var customPath = localMachineSubKey?.GetValue("ApplicationPath")?.ToString().Trim('"');
+                return customPath == null ? null: Path.GetDirectoryName(customPath);
+            }
         }
     }
 }

@@ -34,16 +34,19 @@ namespace Brimerel.Agent.Shell.Utils
         /// </summary>
         public void Start()
         {
-            var sc = new ServiceController(AgentServiceName);
-            if ((sc.Status == ServiceControllerStatus.Running) || (sc.Status == ServiceControllerStatus.StartPending))
+            using (var sc = new ServiceController(AgentServiceName))
             {
-                _logger.LogNotify("Tray", "Agent service is already running");
-                return;
+                if ((sc.Status == ServiceControllerStatus.Running) || (sc.Status == ServiceControllerStatus.StartPending))
+                {
+                    _logger.LogNotify("Tray", "Agent service is already running");
+                    return;
+                }
+
+                _logger.LogNotify("Tray", $"Agent service status: {sc.Status}, running restart utility ...");
             }
 
-            _logger.LogNotify("Tray", $"Agent service status: {sc.Status}, running restart utility ...");
-
-            var sourcePath = Path.Combine(_servicePath, AgentServiceRestartName);
+            // Without an install folder in the registry there is no utility to find.
+            var sourcePath = _servicePath == null ? null : Path.Combine(_servicePath, AgentServiceRestartName);
             if (!File.Exists(sourcePath))
             {
                 _logger.LogNotify("Tray", "RestartUtilityFile not working");
@@ -51,7 +54,7 @@ namespace Brimerel.Agent.Shell.Utils
             }
 
             // The runas verb requires UseShellExecute and brings up a UAC elevation prompt.
-            var process = new Process
+            using (var process = new Process
             {
                 StartInfo = new ProcessStartInfo()
                 {
@@ -60,9 +63,10 @@ namespace Brimerel.Agent.Shell.Utils
                     Verb = "runas",
                     CreateNoWindow = true
                 }
-            };
-
-            process.Start();
+            })
+            {
+                process.Start();
+            }
         }
 
         private void WarnIfAgentServiceExeNotRunning()

@@ -45,7 +45,7 @@ namespace Brimerel.Agent.Shell.Tests
             Assert.Empty(_processHelper.Started);
             var entry = _serilog.Entries.Single();
             Assert.Equal("Error", entry.Item1);
-            Assert.StartsWith($"There was a problem attempting to reach \"Almanac\" at \"{logged}\". Please verify the configuration.,error:'", entry.Item2);
+            Assert.StartsWith($"[Tray] There was a problem attempting to reach \"Almanac\" at \"{logged}\". Please verify the configuration.,error:'", entry.Item2);
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Brimerel.Agent.Shell.Tests
             Assert.Empty(_processHelper.Started);
             var entry = _serilog.Entries.Single();
             Assert.Equal("Error", entry.Item1);
-            Assert.StartsWith("There was a problem attempting to reach path \"no/such/folder\". Please verify the configuration.,error:'", entry.Item2);
+            Assert.StartsWith("[Tray] There was a problem attempting to reach path \"no/such/folder\". Please verify the configuration.,error:'", entry.Item2);
         }
 
         [Fact]

@@ -60,11 +60,11 @@ namespace Brimerel.Agent.Shell.Tests
         }
 
         [Fact]
-        public void LogError_WithoutMessage_UsesCallerName()
+        public void LogError_WithoutMessage_UsesCallerName_AndWritesSourceAndLevel()
         {
             _logger.LogError("Tray", new InvalidOperationException("broken"));
 
-            Assert.Equal(Tuple.Create("Error", "LogError_WithoutMessage_UsesCallerName,error:'broken'", "broken"), _serilog.Entries.Single());
+            Assert.Equal(Tuple.Create("Error", "[Tray] LogError_WithoutMessage_UsesCallerName_AndWritesSourceAndLevel,error:'broken' /Error/", "broken"), _serilog.Entries.Single());
         }
 
         [Fact]

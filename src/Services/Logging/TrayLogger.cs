@@ -92,10 +92,10 @@ namespace Brimerel.Agent.Shell.Services.Logging
 
             var logLevel = string.Format(" /{0}/", ProgressNotifyColor.Error);
 
-            // The formatted line is built but only msg is written; the exception travels
+            // The formatted line carries event source and level; the exception travels
             // separately to Serilog.
             string log = "[" + eventSource + "] " + msg + logLevel;
-            _serilogLogger.Error(msg, ex);
+            _serilogLogger.Error(log, ex);
         }
   
         public void LogProgressNotification(NotifyEventArgs notifyArgs)
