@@ -80,7 +80,7 @@ namespace Brimerel.Agent.Shell
             IsMinimized = true;  // Tray UI Starts out minimized
             _getIsTrayUI = () => IsTrayUI;
 
-            CloseCommand = new DelegateCommand(CloseComamndExecute);
+            CloseCommand = new DelegateCommand(CloseCommandExecute);
             MinimizeCommand = new DelegateCommand(MinimizeCommandExecute);
             RestoreCommand = new DelegateCommand(RestoreCommandExecute);
             ShowFileDialogCommand = new DelegateCommand(ShowFileDialogCommandExecute);
@@ -213,7 +213,7 @@ namespace Brimerel.Agent.Shell
             status.FullPathArray = filePaths;
         }
 
-        private void CloseComamndExecute(object para)
+        private void CloseCommandExecute(object para)
         {
             SafeInvoke(() =>
             {

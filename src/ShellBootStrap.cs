@@ -50,7 +50,7 @@ namespace Brimerel.Agent.Shell
 
             // Handlers are attached before anything else can fail. _logger is still null at this
             // point, which is why HandleUnhandledErrors uses a null check.
-            SetupUnhandleExceptionHandlers();
+            SetupUnhandledExceptionHandlers();
 
             var appSettings = new AppSettings();
 
@@ -62,7 +62,7 @@ namespace Brimerel.Agent.Shell
             var ipcManager = new IpcManager(_logger);
             // On false, ExitApp has already run. Returning here leaves _container null and skips
             // the power-event subscription.
-            if (!EnsureSingleInstanceByProccess(ipcManager)) return;
+            if (!EnsureSingleInstanceByProcess(ipcManager)) return;
 
             _container = SetupDI(_logger, ipcManager);
 
@@ -94,7 +94,7 @@ namespace Brimerel.Agent.Shell
             return builder.Build();
         }
 
-        private void SetupUnhandleExceptionHandlers()
+        private void SetupUnhandledExceptionHandlers()
         {
             App.Dispatcher.UnhandledException += OnDispatcherUnhandledException;
             TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
@@ -225,7 +225,7 @@ namespace Brimerel.Agent.Shell
         /// its UI, tells the user, and exits. An error during the check is logged and startup
         /// continues.
         /// </summary>
-        private bool EnsureSingleInstanceByProccess(IIpcManager ipcManager)
+        private bool EnsureSingleInstanceByProcess(IIpcManager ipcManager)
         {
             try
             {
@@ -251,7 +251,7 @@ namespace Brimerel.Agent.Shell
                     MessageBox.Show($"{ApplicationName} is already running.", ApplicationName);
                 }, el =>
                 {
-                    _logger.LogNotify("Startup", $"Startup STEP EnsureSingleInstanceByProccess, elapsed:{el}ms", ProgressNotifyColor.LogOnly);
+                    _logger.LogNotify("Startup", $"Startup STEP EnsureSingleInstanceByProcess, elapsed:{el}ms", ProgressNotifyColor.LogOnly);
                 });
                 if (exitApp)
                 {
@@ -261,7 +261,7 @@ namespace Brimerel.Agent.Shell
             }
             catch (Exception e)
             {
-                _logger.LogError("Tray", e, "EnsureSingleInstanceByProccess", "EnsureSingleInstanceByProccess");
+                _logger.LogError("Tray", e, "EnsureSingleInstanceByProcess", "EnsureSingleInstanceByProcess");
             }
 
             return true;
