@@ -47,7 +47,7 @@ namespace Brimerel.Agent.Shell
                 return;
             }
 
-            string @msg = $"[{notifyEventArgs.EventSource}] {notifyEventArgs.Message}";
+            string msg = $"[{notifyEventArgs.EventSource}] {notifyEventArgs.Message}";
 
             // Checked before formatting so a suppressed repeat costs nothing further.
             if (SameAsLastErrorMessage(notifyEventArgs.Color, msg))

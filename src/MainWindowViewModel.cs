@@ -130,31 +130,31 @@ namespace Brimerel.Agent.Shell
                 ShowFolderDialogCommandExecute(e);
             };
 
-            HostServiceProxy p = new HostServiceProxy(_browserService);
+            HostServiceProxy hostServiceProxy = new HostServiceProxy(_browserService);
 
-            p.RestoreWindowRequested += (s, e) =>
+            hostServiceProxy.RestoreWindowRequested += (s, e) =>
             {
                 RestoreCommand.Execute(null);
             };
 
-            p.MinimizeWindowRequested += (s, e) =>
+            hostServiceProxy.MinimizeWindowRequested += (s, e) =>
             {
                 MinimizeCommand.Execute(null);
             };
 
-            p.ExitApplicationRequested += (s, e) =>
+            hostServiceProxy.ExitApplicationRequested += (s, e) =>
             {
                 CloseCommand.Execute(null);
             };
 
-            p.StartAgentServiceRequested += (s, e) =>
+            hostServiceProxy.StartAgentServiceRequested += (s, e) =>
             {
                 RestartAgentServiceCommand.Execute(null);
             };
 
             // The page is reloaded only when the service reports that it is running, not when it
             // stops.
-            p.AgentServiceRunningChanged += (s, running) =>
+            hostServiceProxy.AgentServiceRunningChanged += (s, running) =>
             {
                 if (running)
                 {
@@ -209,8 +209,8 @@ namespace Brimerel.Agent.Shell
                         IsMultipleSelectionAllowed = true
                     }));
 
-            SelectedPathsArgs status = (SelectedPathsArgs)para;
-            status.FullPathArray = filePaths;
+            SelectedPathsArgs args = (SelectedPathsArgs)para;
+            args.FullPathArray = filePaths;
         }
 
         private void CloseCommandExecute(object para)
