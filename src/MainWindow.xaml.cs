@@ -43,7 +43,7 @@ namespace Brimerel.Agent.Shell
         {
             // Deferred to idle priority so ActualWidth and ActualHeight are already measured;
             // positioning failures are swallowed and leave the window off screen.
-            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle,
+            Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle,
                 new Action(() =>
                 {
                     try

@@ -187,8 +187,7 @@ namespace Brimerel.Agent.Shell
             string folderName = SafeInvoke(() =>
             {
                 SelectDirectoryDialogOptions options = new SelectDirectoryDialogOptions { IsNewFolderButtonShown = true };
-                string selectedFolder = _fileDialogService.ShowSelectDirectoryDialog(null, options);
-                return selectedFolder;
+                return _fileDialogService.ShowSelectDirectoryDialog(null, options);
             });
 
             SelectedFolderArgs args = (SelectedFolderArgs)para;

@@ -132,8 +132,7 @@ namespace Brimerel.Agent.Shell
                 ex = ex.InnerException;
             }
 
-            var title = "Unexpected exception";
-            MessageBox.Show($"Error:\n{ex}", $"{title}. {ApplicationName}", MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show($"Error:\n{ex}", $"Unexpected exception. {ApplicationName}", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private void CefInitialization(IAppSettings appSettings)

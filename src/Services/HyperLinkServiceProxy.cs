@@ -44,14 +44,12 @@ namespace Brimerel.Agent.Shell.Services
             }
             catch (Exception ex)
             {
-                string hyperLinkError = Resources.ErrorStrings.WebLinkLaunchError;
-
                 // Trailing line breaks are stripped so the logged entry stays on one line; a null
                 // link is logged as empty.
                 webLink = webLink?.TrimEnd('\r', '\n');
 
                 // WebLinkLaunchError takes product, link and an empty third placeholder.
-                string errMsg = string.Format(hyperLinkError, productName, webLink, string.Empty);
+                string errMsg = string.Format(ErrorStrings.WebLinkLaunchError, productName, webLink, string.Empty);
 
                 _logger.LogError("Tray", ex, errMsg);
             }

@@ -97,13 +97,12 @@ namespace Brimerel.Agent.Shell.Services.BrowserSupport
             if (_browser.CanExecuteJavascriptInMainFrame)
             {
                 CefSharp.JavascriptResponse res = await _browser.EvaluateScriptAsync(methodName, args);
-                var result = new JavascriptResponse
+                return new JavascriptResponse
                 {
                     Result = res.Result,
                     Message = res.Message,
                     Success = res.Success
                 };
-                return result;
             }
 
             return new JavascriptResponse();
