@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows.Media;
 using Brimerel.Agent.Shell.Services.Logging;
-using Brimerel.Agent.Shell.Utils;
 using BrimerelFisher.UXLibrary.Common;
 
 namespace Brimerel.Agent.Shell

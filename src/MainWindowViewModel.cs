@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Autofac;
 using Serilog;
 using Brimerel.Agent.Shell.Services;
 using Brimerel.Agent.Shell.Services.BrowserSupport;

@@ -1,4 +1,3 @@
-using Brimerel.Agent.Shell.Utils;
 using BrimerelFisher.UXLibrary.Common;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.ServiceProcess;
-using Brimerel.Agent.Shell.Services;
 using Brimerel.Agent.Shell.Services.Logging;
 
 namespace Brimerel.Agent.Shell.Utils
